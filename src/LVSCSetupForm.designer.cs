@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace RaltaLia.Instruments.LVSeriesCompensation
+{
+	partial class LVSCSetupForm
+	{
+	}
+}
