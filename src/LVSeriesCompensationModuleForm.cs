@@ -258,7 +258,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
                 this.tslSamplingWindow.BorderStyle = Border3DStyle.Etched;
                 this.tslFundFreq.BorderSides = ToolStripStatusLabelBorderSides.Left;
                 this.tslFundFreq.BorderStyle = Border3DStyle.Etched;
-                this.tslSerialNumber.Text = Strings.SerialNumberPrefix + this.serialNumber;
+                this.tslSerialNumber.Text = string.Format( Strings.SerialNumberPrefix, this.serialNumber );
                 this.statusStrip.Items.Add( this.tslSerialNumber );
 
                 // Update the online status progress bar panel
