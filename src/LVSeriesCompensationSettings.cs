@@ -19,16 +19,9 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
        
         public LVSeriesCompensationSettings()
         {
-            // The meters must exist before the loop below subscribes to them.
+            // The meters must exist before SubscribeMeters subscribes to them.
             InitSettings();
-
-        
-            for (int i = 0; i < metersCollection.Count; i++)
-            {
-                // Only each meter's Active setting is wired; no other meter property is written to
-                // the controller from this class.
-                metersCollection[i]["Active"].SettingsChanged += new SettingsHandler(OnSettingsChanged);
-            }
+            SubscribeMeters();
 
             this["SamplingWindow"].SettingsChanged += new SettingsHandler(OnSettingsChanged);
             this["FundamentalFreq"].SettingsChanged += new SettingsHandler(OnSettingsChanged);
@@ -48,8 +41,9 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
         public void TranslateMeters()
         {
             // Builds a fresh set of MeterSettings from the current resource strings; Active values
-            // and the handlers attached in the constructor stay on the discarded objects.
+            // stay on the discarded objects, and the new meters are subscribed again.
             InitSettings();
+            SubscribeMeters();
         }
         #endregion
 
@@ -67,6 +61,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
             set
             {
                 metersCollection = value;
+                SubscribeMeters();
             }
         }
 
@@ -283,6 +278,16 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
         #endregion
 
         #region Private Methods
+
+        private void SubscribeMeters()
+        {
+            for (int i = 0; i < metersCollection.Count; i++)
+            {
+                // Only each meter's Active setting is wired; no other meter property is written to
+                // the controller from this class.
+                metersCollection[i]["Active"].SettingsChanged += new SettingsHandler(OnSettingsChanged);
+            }
+        }
 
         /// <summary>
         /// Init Settings of all the meters contained in the instrument
