@@ -70,6 +70,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 
 					LVMeterEmsType meterType = new LVMeterEmsType(deserialize.Functions[i].Name,deserialize.Functions[i].MeterType, meterFunction);
 					MeterSettings meter = new MeterSettings(meterType, deserialize.Functions[i].Name);
+					meter.MeterDescription = settings.MetersCollection[i].MeterDescription;
 
 					meter.Position = deserialize.Functions[i].Position;
 					meter.Active = deserialize.Functions[i].Active;
