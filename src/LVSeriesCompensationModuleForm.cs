@@ -419,6 +419,9 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 
             // write settings
             LVSeriesCompensation.SCSettings.WriteAllSettings();
+
+            // the settings form now exists, so the whole status bar can be built
+            this.UpdateStatusBar();
         }
 
         protected virtual void InitAcqSettingsForm()
