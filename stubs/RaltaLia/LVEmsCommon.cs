@@ -384,8 +384,8 @@ namespace RaltaLia.LVDacEms.LVEmsCommon.Resources.Translation
     /// <summary>The library's texts that the instrument reads: the three sampling windows.</summary>
     public static class Strings
     {
-        public static string LKEY_1 { get { return "Whole Cycle (16 cycles)"; } }
-        public static string LKEY_2 { get { return "User Input (8 cycles)"; } }
-        public static string LKEY_3 { get { return "Auto (2 cycles)"; } }
+        public static string LKEY_1 { get { return "Whole Cycle"; } }
+        public static string LKEY_2 { get { return "User Input"; } }
+        public static string LKEY_3 { get { return "Auto"; } }
     }
 }

@@ -58,6 +58,10 @@ namespace LVSeriesCompensation.Tests
                 Assert.Equal("Phase", M(3, 1).Description);
                 Assert.Equal("M12", M(3, 2).MeterName);
                 Assert.Equal("Receiver E", M(3, 2).Description);
+                foreach (string label in new[] { "tslSerialNumber", "tslConnectionState", "tslSamplingWindow", "tslFundFreq" })
+                {
+                    Assert.DoesNotContain("toolStripStatusLabel", Field<ToolStripStatusLabel>(Window, label).Text);
+                }
             });
         }
 
