@@ -62,7 +62,11 @@ namespace LVSeriesCompensation.Tests
             Instrument.Loaded += e => Interlocked.Increment(ref LoadedCount);
             Proxy = Until(() => Try(() => (IWindowsFormProxy)factory.CreateInstance(typeof(IWindowsFormProxy), null)));
             Until(() => LoadedCount > 0 && Window.GraphicPanel.Visible);
+            StartStatus = Ui(() => string.Join("|", Field<StatusStrip>(Window, "statusStrip").Items.Cast<ToolStripItem>().Select(i => i.Text)));
         }
+
+        /// <summary>The status bar's texts as the window opened.</summary>
+        public readonly string StartStatus;
 
         public static LVSeriesCompensationModuleForm Window
         {

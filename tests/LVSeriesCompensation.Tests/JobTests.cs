@@ -58,11 +58,8 @@ namespace LVSeriesCompensation.Tests
                 Assert.Equal("Phase", M(3, 1).Description);
                 Assert.Equal("M12", M(3, 2).MeterName);
                 Assert.Equal("Receiver E", M(3, 2).Description);
-                foreach (string label in new[] { "tslSerialNumber", "tslConnectionState", "tslSamplingWindow", "tslFundFreq" })
-                {
-                    Assert.DoesNotContain("toolStripStatusLabel", Field<ToolStripStatusLabel>(Window, label).Text);
-                }
             });
+            Assert.Equal("S/N: 9063-0001|Unconnected|Sampling Window Whole Cycle|Fundamental Frequency 60.00", fixture.StartStatus);
         }
 
         [Fact]
@@ -294,6 +291,7 @@ namespace LVSeriesCompensation.Tests
             Until(() => Settings.MetersCollection[5].Active && M(1, 1).Active);
             Assert.Equal(12, ((LVSeriesCompensationSerializable)saved).Functions.Count);
             Assert.Equal(1, Settings.MetersCollection[5].Functions.GetCurrentFunction().CurrentModeIndex);
+            Assert.Equal("Line 2 Q", Ui(() => M(1, 1).Description));
         }
 
         [Fact]
