@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
@@ -50,7 +49,7 @@ namespace LVDacEms
 
     public static class Host
     {
-        private static readonly string exeFolder = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+        private static readonly string exeFolder = Path.GetDirectoryName(typeof(Host).Assembly.Location);
         private static IWindowsFormProxy proxy;
         private static volatile bool quit;
         private static DateTime endOfInput = DateTime.MaxValue;
@@ -69,13 +68,7 @@ namespace LVDacEms
             }
             AcqFactory factory = new AcqFactory(inputsPath);
             Console.WriteLine("Inputs file " + inputsPath + ": serial " + Inputs.Read(inputsPath).Serial);
-            foreach (int port in new[] { 9165, 9210 })
-            {
-                Hashtable props = new Hashtable { { "name", "LVDacEms." + port }, { "port", port }, { "bindTo", "127.0.0.1" } };
-                BinaryServerFormatterSinkProvider server = new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full };
-                ChannelServices.RegisterChannel(new TcpChannel(props, new BinaryClientFormatterSinkProvider(), server), false);
-            }
-            RemotingServices.Marshal(factory, "LVDacEmsAcq.rem");
+            Serve(factory, 9165, 9210);
             Console.WriteLine("Serving tcp://localhost:9165/LVDacEmsAcq.rem and tcp://localhost:9210/LVDacEmsAcq.rem");
             if (serve)
             {
@@ -91,12 +84,31 @@ namespace LVDacEms
             return code;
         }
 
-        private static int RunInstrument()
+        /// <summary>Serves the factory as LVDacEmsAcq.rem on these loopback ports.</summary>
+        public static void Serve(AcqFactory factory, params int[] ports)
+        {
+            foreach (int port in ports)
+            {
+                Hashtable props = new Hashtable { { "name", "LVDacEms." + port }, { "port", port }, { "bindTo", "127.0.0.1" } };
+                BinaryServerFormatterSinkProvider server = new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full };
+                ChannelServices.RegisterChannel(new TcpChannel(props, new BinaryClientFormatterSinkProvider(), server), false);
+            }
+            RemotingServices.Marshal(factory, "LVDacEmsAcq.rem");
+        }
+
+        /// <summary>A loopback port that nothing listens on.</summary>
+        public static int FreePort()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            int clientPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
+            return port;
+        }
+
+        private static int RunInstrument()
+        {
+            int clientPort = FreePort();
             string exe = Path.Combine(exeFolder, "LVSeriesCompensation.exe");
             string arguments = "tcp://localhost:9165/LVDacEmsAcq.rem 0 " + clientPort + " 0 0";
             bool mono = Type.GetType("Mono.Runtime") != null;

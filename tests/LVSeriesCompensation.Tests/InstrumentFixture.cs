@@ -1,14 +1,7 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Runtime.Remoting;
-using System.Runtime.Remoting.Channels;
-using System.Runtime.Remoting.Channels.Tcp;
-using System.Runtime.Serialization.Formatters;
 using System.Threading;
 using System.Windows.Forms;
 using LVDacEms;
@@ -41,12 +34,9 @@ namespace LVSeriesCompensation.Tests
         public InstrumentFixture()
         {
             File.WriteAllText(InputsPath, Inputs);
-            int acqPort = FreePort(), clientPort = FreePort();
-            BinaryServerFormatterSinkProvider server = new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full };
-            ChannelServices.RegisterChannel(new TcpChannel(new Hashtable { { "name", "tests" }, { "port", acqPort } },
-                new BinaryClientFormatterSinkProvider(), server), false);
+            int acqPort = Host.FreePort(), clientPort = Host.FreePort();
             Acquisition = new AcqFactory(InputsPath);
-            RemotingServices.Marshal(Acquisition, "LVDacEmsAcq.rem");
+            Host.Serve(Acquisition, acqPort);
             Dai = (IEmsDaiController)Acquisition.GetMultiInstanceOf(typeof(IEmsDaiController), 0);
 
             MethodInfo main = typeof(RaltaLia.Instruments.LVSeriesCompensation.LVSeriesCompensation)
@@ -163,15 +153,6 @@ namespace LVSeriesCompensation.Tests
             {
                 return null;
             }
-        }
-
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         public void Dispose()
