@@ -19,9 +19,8 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
        
         public LVSeriesCompensationSettings()
         {
-            // The meters must exist before SubscribeMeters subscribes to them.
+            // Builds the meters and subscribes to them.
             InitSettings();
-            SubscribeMeters();
 
             this["SamplingWindow"].SettingsChanged += new SettingsHandler(OnSettingsChanged);
             this["FundamentalFreq"].SettingsChanged += new SettingsHandler(OnSettingsChanged);
@@ -41,9 +40,8 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
         public void TranslateMeters()
         {
             // Builds a fresh set of MeterSettings from the current resource strings; Active values
-            // stay on the discarded objects, and the new meters are subscribed again.
+            // stay on the discarded objects, and InitSettings subscribes to the new meters.
             InitSettings();
-            SubscribeMeters();
         }
         #endregion
 
@@ -438,6 +436,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
             metersCollection.Add(meterSettings);
             #endregion
             #endregion
+            SubscribeMeters();
         }
         #endregion
         private int module9063Index;
