@@ -102,9 +102,9 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 			string freq;
 
 			sw = settings.SamplingWindow;
-			freq = settings.FundamentalFreq.ToString("#.00", System.Globalization.CultureInfo.InvariantCulture);
 
 			this.SamplingWindowComboBox.SelectedIndex = sw;
+			freq = settings.FundamentalFreq.ToString("#.00", System.Globalization.CultureInfo.InvariantCulture);
 			this.FundamentalFreqText = freq;
 			this.Refresh();
         }

@@ -215,6 +215,34 @@ namespace LVSeriesCompensation.Tests
         }
 
         [Fact]
+        public void AcquisitionSettings_WholeCycleOnA50HzNetworkKeeps50AfterCancelAndOk()
+        {
+            LVSeriesCompensationAcqSettingsForm dialog = Field<LVSeriesCompensationAcqSettingsForm>(Window, "acqSettingsForm");
+            SetInputs("LK_60HZ_ACN", "LK_50HZ_ACN");
+            Refresh();
+            try
+            {
+                Click("acqSettingsMenuItem");
+                Until(() => Ui(() => dialog.Visible));
+                Ui(() => dialog.SamplingWindowComboBox.SelectedIndex = 1);
+                Ui(() => Field<Button>(dialog, "cancelButton").PerformClick());
+                Until(() => !Ui(() => dialog.Visible));
+                Assert.Equal("50.00", Ui(() => dialog.FundamentalFreqText));
+                Click("acqSettingsMenuItem");
+                Until(() => Ui(() => dialog.Visible));
+                Ui(() => Field<Button>(dialog, "okButton").PerformClick());
+                Until(() => !Ui(() => dialog.Visible));
+                Assert.Equal(50 * 2048 / 16.0, fixture.Dai.GetSCSampleFrequency());
+            }
+            finally
+            {
+                File.WriteAllText(fixture.InputsPath, Inputs);
+                Refresh();
+                Ui(() => Settings["FundamentalFreq"].Value = 60f);
+            }
+        }
+
+        [Fact]
         public void Print_DrawsTheTableOfMeters()
         {
             Refresh();
