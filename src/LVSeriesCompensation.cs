@@ -52,7 +52,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
                 m = new LVSeriesCompensationModule(new IntPtr(Convert.ToInt32(args[1])),
                     portNumber);
                 m.ClientPort = port;
-                app = new LVSeriesCompensation(m, args[0], args[1], Convert.ToInt32(args[4]));                  
+                app = new LVSeriesCompensation(m, args[0], args[1], args.Length > 4 ? Convert.ToInt32(args[4]) : 0);                  
 
             }
             else

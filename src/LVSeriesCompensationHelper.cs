@@ -56,10 +56,15 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 				settings[ "SamplingWindow" ].Value = deserialize.SamplingWindow;
 				settings[ "FundamentalFreq" ].Value = deserialize.FundamentalFreq;
 
-				// Loops over the current meter count, so deserialize.Functions must hold at least
-				// that many entries.
+				// Loops over the current meter count; a meter that deserialize.Functions lacks keeps
+				// its current settings.
 				for (int i = 0; i < settings.MetersCollection.Count; i++)
 				{
+					if (i >= deserialize.Functions.Count)
+					{
+						scc.Add(settings.MetersCollection[i]);
+						continue;
+					}
 					// The function is created for the stored meter type first, so the stored
 					// function, mode and unit indexes refer to that type.
 					LVMeterEmsFunction meterFunction = FunctionHelper.Create(deserialize.Functions[i].MeterType, deserialize.SamplingWindow);

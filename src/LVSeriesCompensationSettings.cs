@@ -39,9 +39,15 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
         /// </summary>
         public void TranslateMeters()
         {
-            // Builds a fresh set of MeterSettings from the current resource strings; Active values
-            // stay on the discarded objects, and InitSettings subscribes to the new meters.
+            // Builds a fresh set of MeterSettings from the current resource strings and gives their
+            // descriptions to the current meters, which keep their other settings.
+            MeterSettings[] meters = metersCollection.ToArray();
             InitSettings();
+            for (int i = 0; i < meters.Length; i++)
+            {
+                meters[i].MeterDescription = metersCollection[i].MeterDescription;
+                metersCollection[i] = meters[i];
+            }
         }
         #endregion
 

@@ -28,20 +28,21 @@ namespace LVSeriesCompensation.Tests
         public readonly IEmsDaiController Dai;
         public readonly IInstrument Instrument;
         public readonly IWindowsFormProxy Proxy;
+        public readonly int AcqPort = Host.FreePort();
         public int LoadedCount;
         private readonly Thread ui;
 
         public InstrumentFixture()
         {
             File.WriteAllText(InputsPath, Inputs);
-            int acqPort = Host.FreePort(), clientPort = Host.FreePort();
+            int clientPort = Host.FreePort();
             Acquisition = new AcqFactory(InputsPath);
-            Host.Serve(Acquisition, acqPort);
+            Host.Serve(Acquisition, AcqPort);
             Dai = (IEmsDaiController)Acquisition.GetMultiInstanceOf(typeof(IEmsDaiController), 0);
 
             MethodInfo main = typeof(RaltaLia.Instruments.LVSeriesCompensation.LVSeriesCompensation)
                 .GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
-            string[] args = { "tcp://localhost:" + acqPort + "/LVDacEmsAcq.rem", "0", clientPort.ToString(), "0", "0" };
+            string[] args = { "tcp://localhost:" + AcqPort + "/LVDacEmsAcq.rem", "0", clientPort.ToString(), "0", "0" };
             ui = new Thread(() => main.Invoke(null, new object[] { args })) { IsBackground = true };
             ui.SetApartmentState(ApartmentState.STA);
             ui.Start();
@@ -143,7 +144,7 @@ namespace LVSeriesCompensation.Tests
             }
         }
 
-        private static T Try<T>(Func<T> f) where T : class
+        public static T Try<T>(Func<T> f) where T : class
         {
             try
             {

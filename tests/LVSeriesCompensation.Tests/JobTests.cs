@@ -1,11 +1,13 @@
 using System;
 using System.Collections;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using RaltaLia;
 using RaltaLia.Acq;
+using RaltaLia.AcqInterfaces;
 using RaltaLia.Instruments.LVSeriesCompensation;
 using RaltaLia.LVDacEms.LVEmsCommon;
 using RaltaLia.Windows.Forms;
@@ -60,6 +62,27 @@ namespace LVSeriesCompensation.Tests
                 Assert.Equal("Receiver E", M(3, 2).Description);
             });
             Assert.Equal("S/N: 9063-0001|Unconnected|Sampling Window Whole Cycle|Fundamental Frequency 60.00", fixture.StartStatus);
+        }
+
+        [Fact]
+        public void Start_WithThreeArgumentsServesTheFactoryAndCloses()
+        {
+            int clientPort = LVDacEms.Host.FreePort();
+            string folder = Path.GetDirectoryName(new Uri(typeof(JobTests).Assembly.CodeBase).LocalPath);
+            ProcessStartInfo start = new ProcessStartInfo("mono", "LVSeriesCompensation.exe tcp://localhost:" + fixture.AcqPort
+                + "/LVDacEmsAcq.rem 0 " + clientPort) { WorkingDirectory = folder, UseShellExecute = false };
+            using (Process instrument = Process.Start(start))
+            {
+                RaltaLia.AcqInterfaces.IFactory factory = (RaltaLia.AcqInterfaces.IFactory)Activator.GetObject(typeof(RaltaLia.AcqInterfaces.IFactory),
+                    "tcp://localhost:" + clientPort + "/LVSeriesCompensationFactory.rem");
+                IInstrument app = Until(() => Try(() => (IInstrument)factory.CreateInstance(typeof(IInstrument), null)));
+                LoadedSink sink = new LoadedSink();
+                app.Loaded += sink.OnLoaded;
+                Until(() => sink.Count > 0);
+                ((IWindowsFormProxy)factory.CreateInstance(typeof(IWindowsFormProxy), null)).Close();
+                Assert.True(instrument.WaitForExit(30000));
+                Assert.Equal(0, instrument.ExitCode);
+            }
         }
 
         [Fact]
@@ -278,11 +301,17 @@ namespace LVSeriesCompensation.Tests
         [Fact]
         public void Language_ReadsTheTextsAgainAndKeepsTheSetting()
         {
+            Ui(() => M(3, 0).ContextMenu.MenuItems[0].PerformClick());
             fixture.Proxy.SetLanguage("fr");
             Assert.Equal("File", Ui(() => Field<MenuItem>(Window, "fileMenuItem").Text));
             Assert.Equal("fr", LVApp.GetApp(typeof(RaltaLia.Instruments.LVSeriesCompensation.LVSeriesCompensation)).Settings[LVAppSettings.APP_LANGUAGE_NAME].Value);
             Assert.Equal("S/N: 9063-0001", Ui(() => Field<ToolStripStatusLabel>(Window, "tslSerialNumber").Text));
             fixture.Proxy.SetLanguage("en");
+
+            // A meter made inactive before the change stays so.
+            Assert.False(Settings.MetersCollection[3].Active);
+            Assert.False(Ui(() => M(3, 0).Active));
+            Ui(() => M(3, 0).ContextMenu.MenuItems[0].PerformClick());
 
             // The rebuilt meters still write their inputs when made inactive.
             Ui(() => M(2, 0).ContextMenu.MenuItems[0].PerformClick());
@@ -320,6 +349,18 @@ namespace LVSeriesCompensation.Tests
             Assert.Equal(12, ((LVSeriesCompensationSerializable)saved).Functions.Count);
             Assert.Equal(1, Settings.MetersCollection[5].Functions.GetCurrentFunction().CurrentModeIndex);
             Assert.Equal("Line 2 Q", Ui(() => M(1, 1).Description));
+
+            // A snapshot of fewer meters restores those it holds and leaves the others as they are.
+            LVSeriesCompensationSerializable fewer = (LVSeriesCompensationSerializable)fixture.Proxy.GetSettings();
+            fewer.Functions[0].Active = false;
+            fewer.Functions.RemoveAt(11);
+            Ui(() => M(3, 2).ContextMenu.MenuItems[0].PerformClick());
+            fixture.Proxy.SetSettings(fewer, "");
+            Until(() => !M(0, 0).Active);
+            Assert.False(Settings.MetersCollection[11].Active);
+            Assert.Equal("Receiver E", Ui(() => M(3, 2).Description));
+            fixture.Proxy.SetSettings(saved, "");
+            Until(() => M(0, 0).Active && M(3, 2).Active);
         }
 
         [Fact]
@@ -333,6 +374,17 @@ namespace LVSeriesCompensation.Tests
             Assert.Equal(LVEmsGlobal.ConnectionState.Connected, fixture.Proxy.GetConnectionState());
             Assert.Equal("Connected", Ui(() => Field<ToolStripStatusLabel>(Window, "tslConnectionState").Text));
             fixture.Proxy.SetConnectionState("9063-0001", LVEmsGlobal.ConnectionState.Unconnected);
+        }
+    }
+
+    /// <summary>Counts the Loaded events that an instrument in another process raises.</summary>
+    public class LoadedSink : MarshalByRefObject
+    {
+        public int Count;
+
+        public void OnLoaded(LVInstrumentEventArgs e)
+        {
+            Count++;
         }
     }
 }
