@@ -151,6 +151,8 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 			}
 			darkPen.Dispose();
 			darkBrush.Dispose();
+			textFont.Dispose();
+			headerTextFont.Dispose();
 		}
 
 		/// <summary>

@@ -36,7 +36,10 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
         {
             // The acquisition thread is stopped before the base disposal so its UpdateData
             // callback does not run against controls being disposed.
-            acqClient.StopThread();
+            if (acqClient != null)
+            {
+                acqClient.StopThread();
+            }
             base.Dispose();
         }
         #endregion

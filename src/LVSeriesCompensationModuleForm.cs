@@ -347,9 +347,9 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
             // Translate meters
             if ( LVSeriesCompensation.SCSettings != null ) {
                 LVSeriesCompensation.SCSettings.TranslateMeters();
-            }
 
-            this.UpdateStatusBar();
+                this.UpdateStatusBar();
+            }
         }
 
         #endregion
@@ -445,6 +445,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
                 {
                     components.Dispose();
                 }
+                this.timer.Dispose();
             }
 
             base.Dispose( disposing );
@@ -984,6 +985,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
                 case "View.Refresh":
 
                     timer.Stop();
+                    settings["RefreshMode"].Value = LVSeriesCompensationSettings.RefreshEnum.Stopped;
                     this.continuousRefreshMenuItem.Checked = false;
                     this.tsBtnContinuousRefresh.Checked = false;
 
@@ -1114,6 +1116,9 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 
             // Print module
             this.graphicPanel.PrintData( e.Graphics, new Point( 160, 50 ) );
+            m_solidBrush.Dispose();
+            headingFont.Dispose();
+            logoFont.Dispose();
 
             // No more page
             e.HasMorePages = false;
@@ -1147,6 +1152,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
                 // instead of stopping.
                 default :
                     this.timer.Stop();
+                    LVSeriesCompensation.SCSettings["RefreshMode"].Value = LVSeriesCompensationSettings.RefreshEnum.Stopped;
                     this.continuousRefreshMenuItem.Checked = false;
                     this.tsBtnRefresh.Checked = false;
                     this.tsBtnContinuousRefresh.Checked = false;
@@ -1178,7 +1184,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
                     factory = module.AcqFactory;
                     ems9063 = (LVEmsCommon.IEmsDaiController)factory.GetMultiInstanceOf( typeof( LVEmsCommon.IEmsDaiController ), this.module9063Index );
                     ems9063.SetSCNbSamplePerInput(2048);
-                    ems9063.SetSCSampleFrequency(ems9063.GetSampleFrequency()*2);
+                    ems9063.SetSCSampleFrequency(ems9063.GetSCSampleFrequency()*2);
                     this.UpdateStatusBar();
                     this.AskData();
                     break;

@@ -97,7 +97,6 @@ namespace LVDacEms
         public string GetModuleSerialNumber() { Log("GetModuleSerialNumber"); return inputs.Serial; }
         public LVEmsGlobal.ACNetwork GetACNetwork() { Log("GetACNetwork"); return inputs.Network; }
         public double GetSCSampleFrequency() { return sampleFrequency; }
-        public double GetSampleFrequency() { return sampleFrequency; }
         public int GetNbSamplePerInput() { return samplesPerInput; }
         public bool Clipping(int input) { lock (this) return clipping[input]; }
 

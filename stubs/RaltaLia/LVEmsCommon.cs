@@ -68,7 +68,6 @@ namespace RaltaLia.LVDacEms.LVEmsCommon
         void SetBaseFrequency(int module, float frequency);
         void SetSCSampleFrequency(double frequency);
         double GetSCSampleFrequency();
-        double GetSampleFrequency();
         int GetNbSamplePerInput();
         bool Clipping(int input);
     }
