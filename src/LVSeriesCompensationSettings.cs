@@ -288,7 +288,8 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
             for (int i = 0; i < metersCollection.Count; i++)
             {
                 // Only each meter's Active setting is wired; no other meter property is written to
-                // the controller from this class.
+                // the controller from this class. A meter kept from an earlier collection is wired once.
+                metersCollection[i]["Active"].SettingsChanged -= new SettingsHandler(OnSettingsChanged);
                 metersCollection[i]["Active"].SettingsChanged += new SettingsHandler(OnSettingsChanged);
             }
         }
