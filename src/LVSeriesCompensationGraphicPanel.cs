@@ -61,7 +61,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 		public void InitializeMeters()
 		{
 			Meter met;
-			int mNbre;
+			int meterIndex;
 			LVModule module = LVSeriesCompensation.GetApp().Module;
 			RaltaLia.AcqInterfaces.IFactory f = module.AcqFactory;
 			IEmsDaiController daiController = (IEmsDaiController)(f.GetMultiInstanceOf(typeof(IEmsDaiController),module9063Index));
@@ -73,19 +73,19 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 					met = Meter( new Point( j, i ) );
 					// Row-major index, e.g. row 2, column 1 gives 2 * 4 + 1 = 9; MetersCollection
 					// must hold at least nbRow * nbColumn entries.
-					mNbre = i * nbColumn + j;
+					meterIndex = i * nbColumn + j;
 					
-					met.MeterName = seriesCompensationSettings.MetersCollection[ mNbre ].MeterName;
-					met.DisplayType = seriesCompensationSettings.MetersCollection[ mNbre ].Functions.GetCurrentFunction().Modes.CurrentType;
-					met.Description = seriesCompensationSettings.MetersCollection[ mNbre ].MeterDescription;
-					met.MeterType = (LVMeterType)(seriesCompensationSettings.MetersCollection[ mNbre ].MeterType);
-					met.Active = seriesCompensationSettings.MetersCollection[ mNbre ].Active;
-					met.AnalogRange = seriesCompensationSettings.MetersCollection[ mNbre ].AnalogRange;
+					met.MeterName = seriesCompensationSettings.MetersCollection[ meterIndex ].MeterName;
+					met.DisplayType = seriesCompensationSettings.MetersCollection[ meterIndex ].Functions.GetCurrentFunction().Modes.CurrentType;
+					met.Description = seriesCompensationSettings.MetersCollection[ meterIndex ].MeterDescription;
+					met.MeterType = seriesCompensationSettings.MetersCollection[ meterIndex ].MeterType;
+					met.Active = seriesCompensationSettings.MetersCollection[ meterIndex ].Active;
+					met.AnalogRange = seriesCompensationSettings.MetersCollection[ meterIndex ].AnalogRange;
 					
 					if( met.Active )
 					{
-						ArrayList list = seriesCompensationSettings.MetersCollection[ mNbre ].Functions.GetRequiredInputs();
-						daiController.SetSCInputs(mNbre, list);
+						ArrayList list = seriesCompensationSettings.MetersCollection[ meterIndex ].Functions.GetRequiredInputs();
+						daiController.SetSCInputs(meterIndex, list);
 					}
 				}
 			}
@@ -108,9 +108,9 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 			int dx = 30;//second column
 			int textY = offset.Y + 8;
 			int dy = 33;
-			int dym30 = 30;
-			int dym33 = 33;
-			int dySomething;
+			int lineDx = 30;
+			int lineDy = 33;
+			int nbLines;
 			SolidBrush darkBrush = new SolidBrush( Color.Black );
 			Pen darkPen = new Pen( Color.Black );
 			Font textFont = new Font( "Microsoft Sans Serif", 12, FontStyle.Regular, GraphicsUnit.Point, 0 );
@@ -119,17 +119,17 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 
 			// One line per meter plus the top and header lines, e.g. 12 meters give 14 horizontal
 			// lines spaced 33 units apart.
-			dySomething = settings.MetersCollection.Count + 2;
-			for( int i = 1 ; i <= dySomething ; i++ )
+			nbLines = settings.MetersCollection.Count + 2;
+			for( int i = 1 ; i <= nbLines ; i++ )
 			{
-				g.DrawLine( darkPen, x, y + i * dym33, x + 16 * dym30, y + i * dym33 );
+				g.DrawLine( darkPen, x, y + i * lineDy, x + 16 * lineDx, y + i * lineDy );
 			}
-			g.DrawLine( darkPen, x, y + dym33, x, y + dySomething * dym33);
-			g.DrawLine( darkPen, x + 2 * dym30, y + dym33, x + 2 * dym30, y + dySomething * dym33 );
-			g.DrawLine( darkPen, x + 6 * dym30, y + dym33, x + 6 * dym30, y + dySomething* dym33 );
-			g.DrawLine( darkPen, x + 9 * dym30, y + dym33, x + 9 * dym30, y + dySomething * dym33 );
-			g.DrawLine( darkPen, x + 13 * dym30, y + dym33, x + 13 * dym30, y + dySomething * dym33 );
-			g.DrawLine( darkPen, x + 16 * dym30, y + dym33, x + 16 * dym30, y + dySomething * dym33 );
+			g.DrawLine( darkPen, x, y + lineDy, x, y + nbLines * lineDy);
+			g.DrawLine( darkPen, x + 2 * lineDx, y + lineDy, x + 2 * lineDx, y + nbLines * lineDy );
+			g.DrawLine( darkPen, x + 6 * lineDx, y + lineDy, x + 6 * lineDx, y + nbLines* lineDy );
+			g.DrawLine( darkPen, x + 9 * lineDx, y + lineDy, x + 9 * lineDx, y + nbLines * lineDy );
+			g.DrawLine( darkPen, x + 13 * lineDx, y + lineDy, x + 13 * lineDx, y + nbLines * lineDy );
+			g.DrawLine( darkPen, x + 16 * lineDx, y + lineDy, x + 16 * lineDx, y + nbLines * lineDy );
 			g.DrawString( Resources.Translation.Strings.Meter, headerTextFont, darkBrush, textX - 4, textY + dy );
 			g.DrawString( Resources.Translation.Strings.Description, headerTextFont, darkBrush, textX + 2 * dx, textY + dy );
 			g.DrawString( Resources.Translation.Strings.Mode, headerTextFont, darkBrush, textX + 6 * dx, textY + dy );
@@ -254,7 +254,6 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 		{
 			// do not put isTranslatedContainerInitialized, causing possibly
 			// an infinite loop.
-			LVSeriesCompensationSettings settings = LVSeriesCompensation.SCSettings;
 			base.OnTranslate (paramSender, paramEvent);
 			// Rebuilds meter names and descriptions after the language changes.
 			InitializeMeters();
