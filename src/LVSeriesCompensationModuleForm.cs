@@ -375,8 +375,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
         public void SetConnectionState( string sn, LVEmsCommon::LVEmsGlobal.ConnectionState state )
         {
             if ( this.InvokeRequired ) {
-                SetConnectionStateThreadSafe safe = new SetConnectionStateThreadSafe( this.SetConnectionState );
-                this.Invoke( safe, new object[] { sn, state } );
+                this.Invoke( new SetConnectionStateThreadSafe( this.SetConnectionState ), new object[] { sn, state } );
                 return;
             }
 
@@ -1055,11 +1054,11 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
         private void OnClosing( object sender, CancelEventArgs e )
         {
             // Get parent from module
-            IntPtr parent = ((LVApp)LVSeriesCompensation.GetApp()).GetWndParent();
+            IntPtr parent = LVSeriesCompensation.GetApp().GetWndParent();
 
             // Set focus on parent
-            Win32.SetActiveWindow( (long)parent.ToInt32() );
-            Win32.SetFocus( (long)((IntPtr)((LVApp)LVSeriesCompensation.GetApp()).GetWndParent()).ToInt32() );
+            Win32.SetActiveWindow( parent.ToInt32() );
+            Win32.SetFocus( LVSeriesCompensation.GetApp().GetWndParent().ToInt32() );
         }
 
         private void OnPrintPage( object sender, PrintPageEventArgs e )
@@ -1068,7 +1067,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
             string printHeadingString = Strings.AppName;
 
             RectangleF printArea;
-            SolidBrush m_solidBrush = new SolidBrush(Color.Black);
+            SolidBrush solidBrush = new SolidBrush(Color.Black);
             Font headingFont = new Font( "Arial", 12, FontStyle.Bold );
             e.Graphics.CompositingQuality = System.Drawing.Drawing2D.CompositingQuality.HighQuality;
             e.Graphics.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
@@ -1081,8 +1080,8 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
                 e.Graphics.VisibleClipBounds.Height <= e.PageBounds.Height )
             {
                 printArea = new RectangleF( 
-                    (float)e.MarginBounds.Left,
-                    (float)e.MarginBounds.Top,
+                    e.MarginBounds.Left,
+                    e.MarginBounds.Top,
                     e.Graphics.VisibleClipBounds.Width - e.MarginBounds.Left,
                     e.Graphics.VisibleClipBounds.Height - e.MarginBounds.Top );
             }
@@ -1103,7 +1102,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
             }
 
             // subtract the logoString width to the shoeing control width 
-            e.Graphics.DrawString(logoString, logoFont, m_solidBrush, printArea.Width - e.Graphics.MeasureString(logoString, logoFont).Width, 25);
+            e.Graphics.DrawString(logoString, logoFont, solidBrush, printArea.Width - e.Graphics.MeasureString(logoString, logoFont).Width, 25);
             
             // Center heading
             if ( printHeadingString.Length > 0 )
@@ -1111,12 +1110,12 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
                 // Centered within the print area. For example, a 500-wide area and a 200-wide
                 // heading give a left edge 150 past printArea.Left.
                 e.Graphics.DrawString(
-                    printHeadingString, headingFont, m_solidBrush, printArea.Left+(printArea.Width - e.Graphics.MeasureString( printHeadingString, headingFont ).Width)/2, printArea.Top+25 );
+                    printHeadingString, headingFont, solidBrush, printArea.Left+(printArea.Width - e.Graphics.MeasureString( printHeadingString, headingFont ).Width)/2, printArea.Top+25 );
             }
 
             // Print module
             this.graphicPanel.PrintData( e.Graphics, new Point( 160, 50 ) );
-            m_solidBrush.Dispose();
+            solidBrush.Dispose();
             headingFont.Dispose();
             logoFont.Dispose();
 
