@@ -54,15 +54,15 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 
             switch (this.SamplingWindowComboBox.SelectedIndex)
             {
-                case 2:
+                case (int)LVEmsGlobal.SamplingWindow.SW_AUTO:
 					window = LVEmsGlobal.SamplingWindow.SW_AUTO;
                     break;
 
-                case 1:
+                case (int)LVEmsGlobal.SamplingWindow.SW_USER_INPUT:
 					window = LVEmsGlobal.SamplingWindow.SW_USER_INPUT;
                     break;
 
-                case 0:
+                case (int)LVEmsGlobal.SamplingWindow.SW_WHOLE_CYCLE:
 					window = LVEmsGlobal.SamplingWindow.SW_WHOLE_CYCLE;
                     break;
             }
@@ -75,7 +75,6 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 				if(freq >= (float)settings["FundamentalFreq"].Bottom && 
 					freq <= (float)settings["FundamentalFreq"].Up)
 				{
-					float f = settings.FundamentalFreq;
 					settings["FundamentalFreq"].Value = float.Parse(this.FundamentalFreqText, 
 						System.Globalization.CultureInfo.InvariantCulture);
 				}
@@ -97,15 +96,10 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 
         protected override void ResetForm()
         {
-			int sw;
             LVSeriesCompensationSettings settings = LVSeriesCompensation.SCSettings;
-			string freq;
 
-			sw = settings.SamplingWindow;
-
-			this.SamplingWindowComboBox.SelectedIndex = sw;
-			freq = settings.FundamentalFreq.ToString("#.00", System.Globalization.CultureInfo.InvariantCulture);
-			this.FundamentalFreqText = freq;
+			this.SamplingWindowComboBox.SelectedIndex = settings.SamplingWindow;
+			this.FundamentalFreqText = settings.FundamentalFreq.ToString("#.00", System.Globalization.CultureInfo.InvariantCulture);
 			this.Refresh();
         }
 
@@ -154,8 +148,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 			LVSeriesCompensation app = LVSeriesCompensation.GetApp();
 			LVModule m = app.Module;
 			LVSeriesCompensationModuleForm form = (LVSeriesCompensationModuleForm)m.ModuleForm;
-			string name;
-			switch(name = args.Setting.Name)
+			switch(args.Setting.Name)
 			{
 				case "FundamentalFreq":
 					this.FundamentalFreqText = ((float)args.Setting.Value).ToString("#.00", System.Globalization.CultureInfo.InvariantCulture);
