@@ -67,7 +67,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
         public void GetSettings(ref LVSeriesCompensationSerializable serialize)
         {
             // The helper instance is not kept; only its constructor's effect on serialize matters.
-            LVSeriesCompensationHelper helper = new LVSeriesCompensationHelper(ref serialize);       
+            new LVSeriesCompensationHelper(ref serialize);       
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
         /// <param name="deserialize">Serializable LVSeriesCompensation</param>
         public void SetSettings(LVSeriesCompensationSerializable deserialize)
         {
-            LVSeriesCompensationHelper helper = new LVSeriesCompensationHelper(deserialize);
+            new LVSeriesCompensationHelper(deserialize);
         }
 
         

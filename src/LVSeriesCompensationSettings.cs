@@ -197,7 +197,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
                         inputs = new ArrayList();
                     // The index is the meter's position in metersCollection, so the add order in
                     // InitSettings fixes which index each meter is sent under.
-                    EmsDaiController.SetSCInputs(meterIndex, inputs);;
+                    EmsDaiController.SetSCInputs(meterIndex, inputs);
 
                     break;
 
@@ -224,15 +224,15 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
                     // the window length changes, from 2 up to 16 cycles.
                     switch (samplingWindow)
                     {
-                        case 2:
+                        case (int)LVEmsGlobal.SamplingWindow.SW_AUTO:
                             EmsDaiController.SetSCNbSamplePerInput(256);   
                             EmsDaiController.SetSCNbCycles(2);
                             break;
-                        case 1:
+                        case (int)LVEmsGlobal.SamplingWindow.SW_USER_INPUT:
                             EmsDaiController.SetSCNbSamplePerInput(1024);                       
                             EmsDaiController.SetSCNbCycles(8);                           
                             break;
-                        case 0:
+                        case (int)LVEmsGlobal.SamplingWindow.SW_WHOLE_CYCLE:
                             EmsDaiController.SetSCNbSamplePerInput(2048);                          
                             EmsDaiController.SetSCNbCycles(16);                           
                             break;
