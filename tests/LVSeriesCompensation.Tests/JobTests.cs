@@ -196,7 +196,9 @@ namespace LVSeriesCompensation.Tests
                 dialog.FundamentalFreqText = "50";
                 Field<Button>(dialog, "okButton").PerformClick();
             });
-            Until(() => !Ui(() => dialog.Visible));
+            // Closed once ShowDialog has returned: a menu click that comes while the hidden dialog's
+            // modal loop still runs is lost.
+            Until(() => !Ui(() => dialog.Modal));
             Assert.Equal(1024, fixture.Dai.GetNbSamplePerInput());
             Assert.Equal(50 * 1024 / 8.0, fixture.Dai.GetSCSampleFrequency());
             Assert.Contains(RaltaLia.LVDacEms.LVEmsCommon.Resources.Translation.Strings.LKEY_2, Ui(() => Field<ToolStripStatusLabel>(Window, "tslSamplingWindow").Text));
@@ -209,7 +211,7 @@ namespace LVSeriesCompensation.Tests
             Assert.Equal("60.00", Ui(() => dialog.FundamentalFreqText));
             Assert.False(Ui(() => dialog.FundamentalFTextBox.Enabled));
             Ui(() => Field<Button>(dialog, "okButton").PerformClick());
-            Until(() => !Ui(() => dialog.Visible));
+            Until(() => !Ui(() => dialog.Modal));
             Assert.Equal(2048, fixture.Dai.GetNbSamplePerInput());
         }
 
@@ -231,7 +233,7 @@ namespace LVSeriesCompensation.Tests
             // Cancel puts back what the settings hold.
             Ui(() => dialog.SamplingWindowComboBox.SelectedIndex = 2);
             Ui(() => Field<Button>(dialog, "cancelButton").PerformClick());
-            Until(() => !Ui(() => dialog.Visible));
+            Until(() => !Ui(() => dialog.Modal));
             Assert.Equal(Settings.SamplingWindow, Ui(() => dialog.SamplingWindowComboBox.SelectedIndex));
             Assert.Equal("60.00", Ui(() => dialog.FundamentalFreqText));
             Ui(() => Settings["SamplingWindow"].Value = 0);
@@ -249,12 +251,12 @@ namespace LVSeriesCompensation.Tests
                 Until(() => Ui(() => dialog.Visible));
                 Ui(() => dialog.SamplingWindowComboBox.SelectedIndex = 1);
                 Ui(() => Field<Button>(dialog, "cancelButton").PerformClick());
-                Until(() => !Ui(() => dialog.Visible));
+                Until(() => !Ui(() => dialog.Modal));
                 Assert.Equal("50.00", Ui(() => dialog.FundamentalFreqText));
                 Click("acqSettingsMenuItem");
                 Until(() => Ui(() => dialog.Visible));
                 Ui(() => Field<Button>(dialog, "okButton").PerformClick());
-                Until(() => !Ui(() => dialog.Visible));
+                Until(() => !Ui(() => dialog.Modal));
                 Assert.Equal(50 * 2048 / 16.0, fixture.Dai.GetSCSampleFrequency());
             }
             finally
