@@ -38,9 +38,9 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 			LVSeriesCompensationSettings settings = LVSeriesCompensation.SCSettings;
 			// Settings and form must be changed on the UI thread; from another thread the call is
 			// queued there and this call returns before it runs.
-			if( ((LVSeriesCompensationModuleForm)( LVSeriesCompensation.GetApp().MainForm)).InvokeRequired )
+			if( LVSeriesCompensation.GetApp().MainForm.InvokeRequired )
 			{
-				((LVSeriesCompensationModuleForm)( LVSeriesCompensation.GetApp().MainForm)).BeginInvoke( new MethodInvoker_AssignValuesToSettings( AssignValuesToSettings ), new object[] { deserialize } );
+				LVSeriesCompensation.GetApp().MainForm.BeginInvoke( new MethodInvoker_AssignValuesToSettings( AssignValuesToSettings ), new object[] { deserialize } );
 				return;
 			}
 
