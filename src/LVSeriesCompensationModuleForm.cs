@@ -1058,7 +1058,7 @@ namespace RaltaLia.Instruments.LVSeriesCompensation
 
             // Set focus on parent
             Win32.SetActiveWindow( parent.ToInt32() );
-            Win32.SetFocus( LVSeriesCompensation.GetApp().GetWndParent().ToInt32() );
+            Win32.SetFocus( parent.ToInt32() );
         }
 
         private void OnPrintPage( object sender, PrintPageEventArgs e )
